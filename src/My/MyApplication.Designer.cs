@@ -1,0 +1,13 @@
+namespace OOControl.My
+{
+    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("MyTemplate", "8.0.0.0")]
+    internal partial class MyApplication : Microsoft.VisualBasic.ApplicationServices.ConsoleApplicationBase
+    {
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public MyApplication() : 
+                base()
+        {
+        }
+    }
+}
