@@ -71,9 +71,13 @@ namespace OOControl
             // creates one per call.
             object oDesktop = RuntimeHelpers.GetObjectValue(OOControl.CreateUnoService("com.sun.star.frame.Desktop"));
             object oHelper = RuntimeHelpers.GetObjectValue(OOControl.CreateUnoService("com.sun.star.frame.DispatchHelper"));
-            // If no document is open, CurrentComponent is null and the getCurrentController call
-            // fails.
+            // If no document is open, CurrentComponent is null: that is reported and the program ends.
             object oDoc = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oDesktop), null, "CurrentComponent", new object[0], null, null, null));
+            if (oDoc == null)
+            {
+                Interaction.MsgBox("No Document Open \r\nAction: " + action);
+                Tidyup();
+            }
             object oDocFrame = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oDoc), null, "getCurrentController", new object[0], null, null, null)), null, "getFrame", new object[0], null, null, null));
             // Dispatch URLs need the ".uno:" scheme, e.g. "Save" becomes ".uno:Save".
             action = ".uno:" + action;

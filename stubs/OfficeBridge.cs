@@ -40,7 +40,11 @@ namespace OfficeBridge
         // The one document open in the stand-in, shared by every service manager of the process.
         static readonly Document OpenDocument = new Document(new Frame("Untitled 1"));
 
-        public object CurrentComponent { get { return OpenDocument; } }
+        // With OFFICEBRIDGE_NO_DOCUMENT set, no document is open and CurrentComponent is null.
+        public object CurrentComponent
+        {
+            get { return Environment.GetEnvironmentVariable("OFFICEBRIDGE_NO_DOCUMENT") == null ? OpenDocument : null; }
+        }
     }
 
     public class Document

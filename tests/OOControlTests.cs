@@ -35,10 +35,13 @@ namespace OOControl.Tests
         [Fact]
         public void BadInputShowsMessageBoxThenEndsWithoutDispatch()
         {
-            // One argument only, then an empty second argument.
-            foreach (string[] args in new[] { new[] { "Save" }, new[] { "Save", "" } })
+            // One argument only, an empty second argument, no "|", fewer values than names, and a
+            // valid call while the suite has no document open.
+            foreach (string[] command in new[] { new[] { "mono", ProgramPath, "Save" }, new[] { "mono", ProgramPath, "Save", "" },
+                new[] { "mono", ProgramPath, "Save", "Text" }, new[] { "mono", ProgramPath, "InsertText", "Text^Mode|hello" },
+                new[] { "env", "OFFICEBRIDGE_NO_DOCUMENT=1", "mono", ProgramPath, "Save", "Text|a" } })
             {
-                Process program = Start("mono", new[] { ProgramPath }.Concat(args).ToArray());
+                Process program = Start(command[0], command.Skip(1).ToArray());
 
                 Process search = Start("timeout", "30", "xdotool", "search", "--sync", "--onlyvisible", "--name", "^OOControl$");
                 search.WaitForExit();
