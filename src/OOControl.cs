@@ -137,13 +137,13 @@ namespace OOControl
                 oDocFrame = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oDoc), null, "getCurrentController", new object[0], null, null, null)), null, "getFrame", new object[0], null, null, null));
                 Parampairs = Strings.Split(@params, "|", -1, CompareMethod.Binary);
                 pairs = Strings.Split(Parampairs[0], "^", -1, CompareMethod.Binary);
+                vals = Parampairs.Length < 2 ? new string[0] : Strings.Split(Parampairs[1], "^", -1, CompareMethod.Binary);
                 // Text with no "|", or with fewer values than names, is reported like other bad params.
-                if (Parampairs.Length < 2 || Strings.Split(Parampairs[1], "^", -1, CompareMethod.Binary).Length < pairs.Length)
+                if (vals.Length < pairs.Length)
                 {
                     Interaction.MsgBox("Invalid Params \r\nAction: " + action + "\r\nParams: " + @params);
                     Tidyup();
                 }
-                vals = Strings.Split(Parampairs[1], "^", -1, CompareMethod.Binary);
                 // One PropertyValue slot per name, so "A^B|1^2" gives two entries. Extra values
                 // are ignored.
                 oProperty = new object[checked(pairs.Count() - 1 + 1)];
