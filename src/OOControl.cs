@@ -42,19 +42,19 @@ namespace OOControl
         {
             object MakePropertyValue;
             object oServiceManager = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("com.sun.star.ServiceManager", ""));
-            object oCoreReflection = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oServiceManager), null, "Bridge_GetStruct", new object[]
+            object oPropertyValue = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oServiceManager), null, "Bridge_GetStruct", new object[]
             {
         "com.sun.star.beans.PropertyValue"
             }, null, null, null));
-            NewLateBinding.LateSet(RuntimeHelpers.GetObjectValue(oCoreReflection), null, "Name", new object[]
+            NewLateBinding.LateSet(RuntimeHelpers.GetObjectValue(oPropertyValue), null, "Name", new object[]
             {
         RuntimeHelpers.GetObjectValue(cName)
             }, null, null);
-            NewLateBinding.LateSet(RuntimeHelpers.GetObjectValue(oCoreReflection), null, "Value", new object[]
+            NewLateBinding.LateSet(RuntimeHelpers.GetObjectValue(oPropertyValue), null, "Value", new object[]
             {
         RuntimeHelpers.GetObjectValue(uValue)
             }, null, null);
-            MakePropertyValue = RuntimeHelpers.GetObjectValue(oCoreReflection);
+            MakePropertyValue = RuntimeHelpers.GetObjectValue(oPropertyValue);
             return MakePropertyValue;
         }
 
@@ -126,7 +126,7 @@ namespace OOControl
             {
                 // Only the first "|" split matters; anything after a second "|" is dropped.
                 string[] Parampairs = new string[2];
-                string[] pairs;
+                string[] names;
                 string[] vals;
                 int i;
                 object property;
@@ -136,23 +136,23 @@ namespace OOControl
                 oDoc = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oDesktop), null, "CurrentComponent", new object[0], null, null, null));
                 oDocFrame = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oDoc), null, "getCurrentController", new object[0], null, null, null)), null, "getFrame", new object[0], null, null, null));
                 Parampairs = Strings.Split(@params, "|", -1, CompareMethod.Binary);
-                pairs = Strings.Split(Parampairs[0], "^", -1, CompareMethod.Binary);
+                names = Strings.Split(Parampairs[0], "^", -1, CompareMethod.Binary);
                 vals = Parampairs.Length < 2 ? new string[0] : Strings.Split(Parampairs[1], "^", -1, CompareMethod.Binary);
                 // Text with no "|", or with fewer values than names, is reported like other bad params.
-                if (vals.Length < pairs.Length)
+                if (vals.Length < names.Length)
                 {
                     Interaction.MsgBox("Invalid Params \r\nAction: " + action + "\r\nParams: " + @params);
                     Tidyup();
                 }
                 // One PropertyValue slot per name, so "A^B|1^2" gives two entries. Extra values
                 // are ignored.
-                oProperty = new object[checked(pairs.Count() - 1 + 1)];
+                oProperty = new object[checked(names.Count() - 1 + 1)];
                 int Idx = 0;
-                int imax = Information.UBound(pairs, 1);
+                int imax = Information.UBound(names, 1);
                 i = Idx;
                 while (i <= imax)
                 {
-                    property = RuntimeHelpers.GetObjectValue(OOControl.MakePropertyValue(pairs[i], vals[i]));
+                    property = RuntimeHelpers.GetObjectValue(OOControl.MakePropertyValue(names[i], vals[i]));
                     oProperty[i] = RuntimeHelpers.GetObjectValue(property);
                     i = checked(i + 1);
                 }
@@ -198,7 +198,7 @@ namespace OOControl
         {
             object CreateUnoService;
             object oServiceManager = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("com.sun.star.ServiceManager", ""));
-            object[] NoArgs = new object[]
+            object[] args = new object[]
             {
         RuntimeHelpers.GetObjectValue(strServiceName)
             };
@@ -206,10 +206,10 @@ namespace OOControl
             {
         true
             };
-            object oUnoService = NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oServiceManager), null, "createInstance", NoArgs, null, null, copyBack);
+            object oUnoService = NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oServiceManager), null, "createInstance", args, null, null, copyBack);
             if (copyBack[0])
             {
-                strServiceName = RuntimeHelpers.GetObjectValue(NoArgs[0]);
+                strServiceName = RuntimeHelpers.GetObjectValue(args[0]);
             }
             CreateUnoService = RuntimeHelpers.GetObjectValue(oUnoService);
             return CreateUnoService;
