@@ -29,8 +29,7 @@ namespace OOControl
             // The first argument is the command name without the ".uno:" prefix; the second is
             // either empty or "names|values", where each side is a "^"-separated list in matching
             // order, e.g. "Name^Value|a^b".
-            int program = OOControl.OOCommand(CmdArgs[0], CmdArgs[1]);
-            return program;
+            return OOControl.OOCommand(CmdArgs[0], CmdArgs[1]);
         }
 
         /// <summary>
@@ -40,7 +39,6 @@ namespace OOControl
         /// </summary>
         public static object MakePropertyValue(object cName, object uValue)
         {
-            object MakePropertyValue;
             object oServiceManager = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("com.sun.star.ServiceManager", ""));
             object oPropertyValue = RuntimeHelpers.GetObjectValue(NewLateBinding.LateGet(RuntimeHelpers.GetObjectValue(oServiceManager), null, "Bridge_GetStruct", new object[]
             {
@@ -54,8 +52,7 @@ namespace OOControl
             {
         RuntimeHelpers.GetObjectValue(uValue)
             }, null, null);
-            MakePropertyValue = RuntimeHelpers.GetObjectValue(oPropertyValue);
-            return MakePropertyValue;
+            return oPropertyValue;
         }
 
         public static void Tidyup()
@@ -196,7 +193,6 @@ namespace OOControl
         /// </summary>
         public static object CreateUnoService(object strServiceName)
         {
-            object CreateUnoService;
             object oServiceManager = RuntimeHelpers.GetObjectValue(Interaction.CreateObject("com.sun.star.ServiceManager", ""));
             object[] args = new object[]
             {
@@ -211,8 +207,7 @@ namespace OOControl
             {
                 strServiceName = RuntimeHelpers.GetObjectValue(args[0]);
             }
-            CreateUnoService = RuntimeHelpers.GetObjectValue(oUnoService);
-            return CreateUnoService;
+            return oUnoService;
         }
     }
 }
