@@ -1,7 +1,6 @@
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using System;
-using System.Linq;
 using System.Runtime.CompilerServices;
 
 namespace OOControl
@@ -143,7 +142,7 @@ namespace OOControl
                 }
                 // One PropertyValue slot per name, so "A^B|1^2" gives two entries. Extra values
                 // are ignored.
-                oProperty = new object[checked(names.Count() - 1 + 1)];
+                oProperty = new object[names.Length];
                 int Idx = 0;
                 int imax = Information.UBound(names, 1);
                 i = Idx;
